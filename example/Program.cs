@@ -32,10 +32,13 @@ public class Host {
 		foreach (var field in typeof (menuControl).GetFields ().Where (f => f.FieldType == typeof (AudioClip)))
 			field.SetValue (menu, new AudioClip { name = field.Name });
 		// The button and the retry text are children of the Canvas, so they stay with it.
-		Make ("retry", "tries").AddComponent<Button> ();
-		Make ("trytext", "trytext").AddComponent<Text> ().color = new Color (1, 1, 1, 0);
-		GameObject.Find ("trytext").AddComponent<RectTransform> ();
-		GameObject.Find ("retry").kept = GameObject.Find ("trytext").kept = true;
+		var retry = Make ("retry", "tries");
+		retry.AddComponent<Button> ();
+		var tryText = Make ("trytext", "trytext");
+		tryText.AddComponent<Text> ().color = new Color (1, 1, 1, 0);
+		tryText.AddComponent<RectTransform> ();
+		UnityEngine.Object.DontDestroyOnLoad (retry);
+		UnityEngine.Object.DontDestroyOnLoad (tryText);
 		AudioSource.played.Clear ();
 		BuildLevel ();
 	}
@@ -138,15 +141,16 @@ public class Host {
 		var line = ball.GetComponent<LineRenderer> ();
 		var text = GameObject.Find ("LevelText").GetComponent<Text> ();
 		var block = GameObject.Find ("block");
-		var end = line.positionCount > 1 ? line.GetPosition (1) : default;
+		var velocity = ball.GetComponent<Rigidbody2D> ().velocity;
+		var end = line.enabled && line.positionCount > 1 ? N (line.GetPosition (1).x) + "," + N (line.GetPosition (1).y) : "off";
 		var sounds = AudioSource.played.Count == 0 ? "-" : string.Join (",", AudioSource.played.Select (clip => clip.name));
 		AudioSource.played.Clear ();
 		return $"scene={SceneManager.GetActiveScene ().name} canClick={character.canClick.ToString ().ToLower ()}"
 			+ $" pos={N (ball.transform.position.x)},{N (ball.transform.position.y)} rot={N (ball.transform.rotation.eulerAngles.z)}"
-			+ $" vel={N (character.GetComponent<Rigidbody2D> ().velocity.x)},{N (character.GetComponent<Rigidbody2D> ().velocity.y)} tries={character.tries}"
+			+ $" vel={N (velocity.x)},{N (velocity.y)} tries={character.tries}"
 			+ $" walls={(character.wallsHit.Count == 0 ? "-" : string.Join (",", character.wallsHit.Select (wall => wall.name)))}"
 			+ $" text={text.text},{N (text.color.a)} ball={N (ball.GetComponent<SpriteRenderer> ().color.a)},{N (ball.transform.localScale.x)}"
-			+ $" line={(line.enabled && line.positionCount > 1 ? N (end.x) + "," + N (end.y) : "off")}"
+			+ $" line={end}"
 			+ $" block={(block.GetComponent<Collider2D> ().isTrigger ? "passable" : "solid")},{N (block.GetComponent<SpriteRenderer> ().color.a)}"
 			+ $" retry={(GameObject.Find ("retry").GetComponent<Button> ().enabled ? "on" : "off")},{N (GameObject.Find ("trytext").GetComponent<Text> ().color.a)}"
 			+ $" sound={sounds}";
