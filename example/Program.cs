@@ -94,7 +94,7 @@ public class Host {
 				Application.platform = Enum.Parse<RuntimePlatform> (words[1]);
 				break;
 			case "wait":
-				for (float t = float.Parse (words[1], CultureInfo.InvariantCulture); t > 0; t -= frameTime)
+				for (int frames = (int) MathF.Round (float.Parse (words[1], CultureInfo.InvariantCulture) / frameTime); frames > 0; frames--)
 					Frame ();
 				break;
 			case "touch":
