@@ -23,7 +23,7 @@ public class Appearer : MonoBehaviour {
 	/// </summary>
 	void OnTriggerExit2D(Collider2D other){
 		LeanTween.cancel (gameObject);
-		var onComp = LeanTween.alpha(gameObject,1.0f,0.3f).setOnComplete(onFade).id;
+		LeanTween.alpha(gameObject,1.0f,0.3f).setOnComplete(onFade);
 		gameObject.GetComponent<Collider2D> ().isTrigger = false;
 	}
 

@@ -427,7 +427,7 @@ public class Character : MonoBehaviour {
 								levelText.text = (SceneManager.GetActiveScene ().buildIndex + 1).ToString ();
 								// The scene changes only when this fade completes, in
 								// onTextComplete.
-								var onTextCompleteId = LeanTween.textAlpha (levelText.gameObject.GetComponent<RectTransform> (), 1, 1.5f).setOnComplete (onTextComplete).id;
+								LeanTween.textAlpha (levelText.gameObject.GetComponent<RectTransform> (), 1, 1.5f).setOnComplete (onTextComplete);
 								GameObject tryText = GameObject.FindGameObjectWithTag ("trytext");
 								LeanTween.textAlpha (tryText.GetComponent<RectTransform> (), 0, 1.5f);
 							} 
@@ -436,7 +436,7 @@ public class Character : MonoBehaviour {
 						// Donate or Finish comes next, so the text fades in empty.
 						if (SceneUtility.GetBuildIndexByScenePath (PlayerPrefs.GetString ("lastLevel")) == 23 || (SceneUtility.GetScenePathByBuildIndex (SceneManager.GetActiveScene ().buildIndex + 1) == "Assets/Scenes/Finish.unity" )) {
 							levelText.text = string.Empty;
-							var onTextCompleteId = LeanTween.textAlpha (levelText.gameObject.GetComponent<RectTransform> (), 1, 1.5f).setOnComplete (onTextComplete).id;
+							LeanTween.textAlpha (levelText.gameObject.GetComponent<RectTransform> (), 1, 1.5f).setOnComplete (onTextComplete);
 						}
 
 					}
