@@ -65,7 +65,7 @@ public class Character : MonoBehaviour {
 			// A lookup result of 23 is the Donate route, which shows no level name.
 			if (SceneUtility.GetBuildIndexByScenePath (PlayerPrefs.GetString ("lastLevel")) != 23) {
 				if (SceneManager.GetActiveScene ().name != "Finish") {
-					levelText.text = SceneManager.GetActiveScene ().name.ToString ();
+					levelText.text = SceneManager.GetActiveScene ().name;
 				}			
 			}
 
@@ -421,7 +421,7 @@ public class Character : MonoBehaviour {
 						// Saves the next build index as text, and marks this scene as cleared
 						// under its own name.
 						PlayerPrefs.SetString ("lastLevel", (SceneManager.GetActiveScene ().buildIndex + 1).ToString ());
-						PlayerPrefs.SetString (SceneManager.GetActiveScene ().name.ToString (), "yes");
+						PlayerPrefs.SetString (SceneManager.GetActiveScene ().name, "yes");
 						if (levelText != null && SceneUtility.GetBuildIndexByScenePath (PlayerPrefs.GetString ("lastLevel")) != 23) {
 							if (SceneUtility.GetScenePathByBuildIndex (SceneManager.GetActiveScene ().buildIndex + 1) != "Assets/Scenes/Finish.unity") {
 								levelText.text = (SceneManager.GetActiveScene ().buildIndex + 1).ToString ();
