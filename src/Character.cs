@@ -190,7 +190,6 @@ public class Character : MonoBehaviour {
 					Vector3 touchpos = Camera.main.ScreenToWorldPoint(t);
 
 					linerend.positionCount = 2;
-					Vector3 secondClickPos =Camera.main.ScreenToWorldPoint( t);
 
 					// Examples: touch to the right gives 0, so norm is -90 and up points right.
 					// Touch above gives 90, so norm is 0 and up points up.
@@ -224,7 +223,7 @@ public class Character : MonoBehaviour {
 						linerend.SetPosition (1, new Vector3 (transform.position.x, touchpos.y, -10));
 					} else {
 						transform.rotation = Quaternion.Euler (new Vector3 (0, 0, rotation - 90));
-						linerend.SetPosition (1, secondClickPos);
+						linerend.SetPosition (1, touchpos);
 					}
 
 
@@ -294,7 +293,6 @@ public class Character : MonoBehaviour {
 						Vector3 touchpos = Camera.main.ScreenToWorldPoint (t);
 
 						linerend.positionCount = 2;
-						Vector3 secondClickPos = Camera.main.ScreenToWorldPoint (t);
 
 						float norm = rotation - 90;
 
@@ -324,7 +322,7 @@ public class Character : MonoBehaviour {
 							linerend.SetPosition (1, new Vector3 (transform.position.x, touchpos.y, -10));
 						} else {
 							transform.rotation = Quaternion.Euler (new Vector3 (0, 0, rotation - 90));
-							linerend.SetPosition (1, secondClickPos);
+							linerend.SetPosition (1, touchpos);
 						}
 
 
